@@ -15,6 +15,8 @@ namespace Accounts
 		{
 			Common.Script.RenderCommonScript(this.Page, "CommonScript");
 			Common.Script.RenderAjaxScript(this.Page, "AjaxScript");
+			gvAccountTypes.DataSource = BLL.AccountTypesManager.GetAccountTypeList() ?? new BO.AccountTypesList();
+			gvAccountTypes.DataBind();
 		}
 
 	}
