@@ -48,6 +48,11 @@ void Serve(TcpClient client)
 		w.Write((ushort)message.Length); w.Write(Encoding.Unicode.GetBytes(message));
 		VarChar("localhost"); VarChar(""); w.Write(1);
 	});
+	void Failed(Exception e, byte doneToken)	// PostgreSQL's own words, then the DONE or DONEPROC with its error bit
+	{
+		Error(50000, 16, e is PostgresException p ? p.MessageText : e.Message);
+		Done(doneToken, 2, 0, 0);
+	}
 	void Send(byte type)
 	{
 		var data = output.ToArray();
@@ -161,8 +166,7 @@ void Serve(TcpClient client)
 				}
 				catch (Exception e)
 				{
-					Error(50000, 16, e is PostgresException p ? p.MessageText : e.Message);
-					Done(0xFD, 2, 0, 0);
+					Failed(e, 0xFD);
 				}
 			}
 			else if (header[0] == 0x03)	// RPC: the PostgreSQL function of that name, with the parameters in order
@@ -202,8 +206,7 @@ void Serve(TcpClient client)
 				}
 				catch (Exception e)
 				{
-					Error(50000, 16, e is PostgresException p ? p.MessageText : e.Message);
-					Done(0xFE, 2, 0, 0);
+					Failed(e, 0xFE);
 				}
 			}
 			Send(4);
