@@ -126,14 +126,19 @@ namespace DAL
             SQL = @"SELECT * FROM ACCOUNTTYPES WHERE ACCOUNTTYPEID = " + accountTypeId;
 
             SqlDataReader myDataReader = null;
-            oDataLayer.GetDBReader(SQL, out myDataReader);
-
-            if (myDataReader.Read())
+            try
             {
-                account = FillDataRecord(myDataReader);
-            }
+                oDataLayer.GetDBReader(SQL, out myDataReader);
 
-            oDataLayer.DisposeDBReader(myDataReader);
+                if (myDataReader.Read())
+                {
+                    account = FillDataRecord(myDataReader);
+                }
+            }
+            finally
+            {
+                oDataLayer.DisposeDBReader(myDataReader);
+            }
             myDataReader.Dispose();
 
             return account;
@@ -156,11 +161,16 @@ namespace DAL
 			sSQL = SQL;			
 
 			SqlDataReader myDataReader = null;
-			oDataLayer.GetDBReader(sSQL, out myDataReader);
+			try
+			{
+				oDataLayer.GetDBReader(sSQL, out myDataReader);
 
-			account = FillGridData(myDataReader);
-
-			oDataLayer.DisposeDBReader(myDataReader);
+				account = FillGridData(myDataReader);
+			}
+			finally
+			{
+				oDataLayer.DisposeDBReader(myDataReader);
+			}
 			myDataReader.Dispose();
 
 			return account;
