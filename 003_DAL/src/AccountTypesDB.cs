@@ -43,43 +43,43 @@ namespace DAL
         //********************************************************************************//
         private static AccountTypes FillGridData(SqlDataReader myDataReader)
         {
-            AccountTypes agVerifyDetailResultPartial = new AccountTypes();
+            AccountTypes AccountTypesPartial = new AccountTypes();
 
             while (myDataReader.Read())
             {
-                if (agVerifyDetailResultPartial.GridData == string.Empty ||
-                    agVerifyDetailResultPartial.GridData.Length == 0)
+                if (AccountTypesPartial.GridData == string.Empty ||
+                    AccountTypesPartial.GridData.Length == 0)
                 {
 
                     for (int i = 0; i < myDataReader.FieldCount; i++)
                     {
 
                         if (i == 0)
-                            agVerifyDetailResultPartial.GridData = @"[[""" + EscapeGridValue(myDataReader[i].ToString()) + @"""";
+                            AccountTypesPartial.GridData = @"[[""" + EscapeGridValue(myDataReader[i].ToString()) + @"""";
                         else
-                            agVerifyDetailResultPartial.GridData += @", """ + EscapeGridValue(myDataReader[i].ToString()) + @"""";
+                            AccountTypesPartial.GridData += @", """ + EscapeGridValue(myDataReader[i].ToString()) + @"""";
                     }
 
-                    agVerifyDetailResultPartial.GridData += "]";
+                    AccountTypesPartial.GridData += "]";
                 }
                 else
                 {
                     for (int i = 0; i < myDataReader.FieldCount; i++)
                     {
                         if (i == 0)
-                            agVerifyDetailResultPartial.GridData += @", [""" + EscapeGridValue(myDataReader[i].ToString()) + @"""";
+                            AccountTypesPartial.GridData += @", [""" + EscapeGridValue(myDataReader[i].ToString()) + @"""";
                         else
-                            agVerifyDetailResultPartial.GridData += @", """ + EscapeGridValue(myDataReader[i].ToString()) + @"""";
+                            AccountTypesPartial.GridData += @", """ + EscapeGridValue(myDataReader[i].ToString()) + @"""";
                     }
 
-                    agVerifyDetailResultPartial.GridData += "]";
+                    AccountTypesPartial.GridData += "]";
                 }                
             }
 
-            if (agVerifyDetailResultPartial.GridData != string.Empty || agVerifyDetailResultPartial.GridData.Length > 0)
-                agVerifyDetailResultPartial.GridData += "]";
+            if (AccountTypesPartial.GridData != string.Empty || AccountTypesPartial.GridData.Length > 0)
+                AccountTypesPartial.GridData += "]";
 
-            return agVerifyDetailResultPartial;
+            return AccountTypesPartial;
         }
 
         private static string EscapeGridValue(string value)
