@@ -153,17 +153,14 @@ namespace DAL
 		//********************************************************************************//
 		public static AccountTypes GetGridData(string SQL)
 		{
-			string sSQL = string.Empty;
 			AccountTypes account = null;
 
 			Database oDataLayer = new Database();
 
-			sSQL = SQL;			
-
 			SqlDataReader myDataReader = null;
 			try
 			{
-				oDataLayer.GetDBReader(sSQL, out myDataReader);
+				oDataLayer.GetDBReader(SQL, out myDataReader);
 
 				account = FillGridData(myDataReader);
 			}
